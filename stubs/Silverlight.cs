@@ -67,9 +67,8 @@ namespace System.Windows
   {
   }
 
-  public class ExceptionRoutedEventArgs(Exception errorException) : RoutedEventArgs
+  public class ExceptionRoutedEventArgs : RoutedEventArgs
   {
-    public Exception ErrorException { get; } = errorException;
   }
 
   public class DependencyObject
@@ -185,19 +184,15 @@ namespace System.Windows.Media.Imaging
 
 namespace System.Windows.Media.Animation
 {
-  // Nothing is drawn, so a storyboard only keeps whether it runs.
+  // Nothing is drawn, so a storyboard does nothing.
   public class Storyboard
   {
-    public bool IsRunning { get; private set; }
-
     public void Begin()
     {
-      IsRunning = true;
     }
 
     public void Stop()
     {
-      IsRunning = false;
     }
   }
 }
@@ -313,10 +308,10 @@ namespace System.Windows.Controls
         using (TagLib.File file = TagLib.File.Create(source.LocalPath))
           NaturalDuration = new Duration(file.Properties.Duration);
       }
-      catch (Exception e)
+      catch (Exception)
       {
         CurrentState = MediaElementState.Closed;
-        MediaFailed?.Invoke(this, new ExceptionRoutedEventArgs(e));
+        MediaFailed?.Invoke(this, new ExceptionRoutedEventArgs());
         return;
       }
 
