@@ -126,8 +126,9 @@ namespace solbeBex.Client.Presentation.Multimedia.Players
       if (file != null)
       {
         // A different address, compared case-insensitively, loads new media; playback then starts
-        // in the opened handler. Passing the same address only resumes it if it is paused.
-        if (mainPlayer.Source == null || mainPlayer.Source.AbsoluteUri == null || file.AbsoluteUri.ToUpper() != mainPlayer.Source.AbsoluteUri.ToUpper())
+        // in the opened handler. Passing the same address reloads failed media and only resumes
+        // it if it is paused.
+        if (State == jMusicPlayerState.NoMedia || mainPlayer.Source == null || mainPlayer.Source.AbsoluteUri == null || file.AbsoluteUri.ToUpper() != mainPlayer.Source.AbsoluteUri.ToUpper())
         {
           ShowPlaying();
           mainPlayer.Source = file;
@@ -200,19 +201,29 @@ namespace solbeBex.Client.Presentation.Multimedia.Players
 
     private void seekToMedia(object sender, MouseButtonEventArgs mouseButtonEventArgs)
     {
+      IsSeekingStarted = false;
       if (mainPlayer.CurrentState == MediaElementState.Playing || mainPlayer.CurrentState == MediaElementState.Paused)
       {
         // Maps the slider back to time; a value of 25 on a 0–100 slider with a 120 s track seeks
         // to 30 s. Only done once media is playing or paused, when the duration is known.
         mainPlayer.Position = TimeSpan.FromSeconds(curPosition.Value / (curPosition.Maximum - curPosition.Minimum) * mainPlayer.NaturalDuration.TimeSpan.TotalSeconds);
         IsSeeking = true;
-        IsSeekingStarted = false;
       }
     }
 
     private void seekToMediaStarted(object sender, MouseButtonEventArgs e)
     {
       IsSeekingStarted = true;
+    }
+
+    private void loaded(object sender, RoutedEventArgs e)
+    {
+      _timer?.Change(new TimeSpan(0, 0, 1), new TimeSpan(0, 0, 1));
+    }
+
+    private void unloaded(object sender, RoutedEventArgs e)
+    {
+      _timer?.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
     }
   }
 

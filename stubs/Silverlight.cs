@@ -256,7 +256,6 @@ namespace System.Windows.Controls
     public event RoutedEventHandler MediaEnded;
     public event EventHandler<ExceptionRoutedEventArgs> MediaFailed;
 
-    public bool AutoPlay { get; set; }
     public MediaElementState CurrentState { get; private set; }
     public Duration NaturalDuration { get; private set; }
 
@@ -317,8 +316,6 @@ namespace System.Windows.Controls
 
       CurrentState = MediaElementState.Stopped;
       MediaOpened?.Invoke(this, new RoutedEventArgs());
-      if (AutoPlay)
-        Play();
     }
 
     // A tick queued before a seek or a pause may come early: playing then goes on.
